@@ -229,6 +229,7 @@ public class GameManager : MonoBehaviour
         // The tutorial hides itself about 11 seconds after StartTutorial sets the timer to 1.
         if (TutorialTimer >= 1)
         {
+            TutorialTimer += Time.deltaTime;
             if(TutorialTimer > 12)
             {
                 TutorialTimer = 0;
@@ -307,22 +308,26 @@ public class GameManager : MonoBehaviour
             {
                 UI_Tut_1.SetActive(false);
                 UI_Tut_2.SetActive(true);
+                tutorialint++;
             }
         }
         else if (UI_Tut_2.activeSelf == true && tutorialint == 1)
         {
             UI_Tut_2.SetActive(false);
             UI_Tut_3.SetActive(true);
+            tutorialint++;
         }
         else if (UI_Tut_3.activeSelf == true && tutorialint == 2)
         {
             UI_Tut_3.SetActive(false);
             UI_Tut_4.SetActive(true);
+            tutorialint++;
         }
         else if (UI_Tut_4.activeSelf == true && tutorialint == 3)
         {
             UI_Tut_4.SetActive(false);
             UI_Tut_5.SetActive(true);
+            tutorialint++;
         }
         else if (UI_Tut_5.activeSelf == true && tutorialint == 4)
         {
@@ -347,6 +352,7 @@ public class GameManager : MonoBehaviour
         for(int i = 0; i < VendingRows.Length; i++)
         {
             VendingRows[i].Arrow.SetActive(false);
+            VendingRows[i].IsLevelItem = false;
         }
     }
 
@@ -614,6 +620,7 @@ public class GameManager : MonoBehaviour
             CurrentLevel = 0;
         }
 
+        PauseGame = false;
         ShowLevel();
 
         CloseAllMenus_UI();
@@ -722,6 +729,10 @@ public class GameManager : MonoBehaviour
             if (GoogleAnalyticsV4.instance != null)
             {
                 GoogleAnalyticsV4.instance.LogEvent("Gameplay", "Level", "Finished: " + CurrentLevel, 1);
+            }
+            if (PlayerPrefs.GetInt("Game_LevelsUnlocked") < CurrentLevel + 2)
+            {
+                PlayerPrefs.SetInt("Game_LevelsUnlocked", CurrentLevel + 2);
             }
         }
 

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Socials : MonoBehaviour
+{
+    public string RateURL;
+
+    public void RateGame()
+    {
+        Application.OpenURL(RateURL);
+    }
+}
