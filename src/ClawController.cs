@@ -23,10 +23,7 @@ public class ClawController : MonoBehaviour
         }
         TopY = Claw.position.y;
         GoingDown = true;
-        for (int i = 0; i < Hooks.Length; i++)
-        {
-            Hooks[i].Open();
-        }
+        OpenHooks();
     }
 
     public void StartGrabbing()
@@ -60,11 +57,16 @@ public class ClawController : MonoBehaviour
             {
                 Claw.position = new Vector3(Claw.position.x, TopY, Claw.position.z);
                 GoingUp = false;
-                for (int i = 0; i < Hooks.Length; i++)
-                {
-                    Hooks[i].Open();
-                }
+                OpenHooks();
             }
+        }
+    }
+
+    void OpenHooks()
+    {
+        for (int i = 0; i < Hooks.Length; i++)
+        {
+            Hooks[i].Open();
         }
     }
 }

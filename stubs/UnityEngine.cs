@@ -209,8 +209,9 @@ namespace UnityEngine
             }
         }
 
-        float Pitch => euler.x * Mathf.Deg2Rad;
-        float Yaw => euler.y * Mathf.Deg2Rad;
+        const float Deg2Rad = MathF.PI / 180;
+        float Pitch => euler.x * Deg2Rad;
+        float Yaw => euler.y * Deg2Rad;
         public Vector3 forward => new Vector3(MathF.Sin(Yaw) * MathF.Cos(Pitch), -MathF.Sin(Pitch), MathF.Cos(Yaw) * MathF.Cos(Pitch));
         public Vector3 right => new Vector3(MathF.Cos(Yaw), 0, -MathF.Sin(Yaw));
         public Vector3 up => new Vector3(MathF.Sin(Yaw) * MathF.Sin(Pitch), MathF.Cos(Pitch), MathF.Cos(Yaw) * MathF.Sin(Pitch));
@@ -265,8 +266,6 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float Deg2Rad = MathF.PI / 180;
-
         public static float PingPong(float t, float length)
         {
             return length - Math.Abs(t % (2 * length) - length);
@@ -360,7 +359,7 @@ namespace UnityEngine
     /// </summary>
     public class Collider : Component
     {
-        public Vector3 size = new Vector3(1, 1, 1);
+        public Vector3 size;
         public bool isTrigger;
 
         internal bool Overlaps(Collider other)
