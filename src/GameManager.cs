@@ -411,7 +411,7 @@ public class GameManager : MonoBehaviour
         ResetGameObjects();
         CloseAllMenus_UI();
         UI_InGame.SetActive(true);
-        if (!EndlessMode)
+        if (!EndlessMode && CurrentLevel < Levels.Length - 1)
         {
             CurrentLevel++;
         }
@@ -641,6 +641,8 @@ public class GameManager : MonoBehaviour
             UI_Tut_1.SetActive(true);
             UI_Tut_2.SetActive(false);
             UI_Tut_3.SetActive(false);
+            UI_Tut_4.SetActive(false);
+            UI_Tut_5.SetActive(false);
         }
     }
 

@@ -24,7 +24,11 @@ public class Game_LevelButton : MonoBehaviour
         string[] NumStr = Regex.Split(transform.name, @"\D+");
         foreach (string value in NumStr)
         {
-            int.TryParse(value, out Num);
+            int Parsed;
+            if (int.TryParse(value, out Parsed))
+            {
+                Num = Parsed;
+            }
         }
 
         if (Num <= PlayerPrefs.GetInt("Game_LevelsUnlocked"))

@@ -17,13 +17,13 @@ public class HandleRotation : MonoBehaviour
     void Update()
     {
         Tr.Rotate(0, 0, 400 * Time.deltaTime);
-        // Only after passing 180 degrees can the angle check above 355 end the spin, so a start
+        // Only after passing 180 degrees can the angle's wrap past 360 end the spin, so a start
         // near 0 does not stop it at once.
         if (Tr.eulerAngles.z > 180)
         {
             HasRotated = true;
         }
-        if (Tr.eulerAngles.z > 355 && HasRotated)
+        if (Tr.eulerAngles.z < 180 && HasRotated)
         {
             Tr.eulerAngles = new Vector3(0, 0, 0);
             HasRotated = false;

@@ -109,6 +109,10 @@ namespace UnityEngine
             {
                 Component clone = (Component)c.Clone();
                 clone.gameObject = copy;
+                if (clone is MonoBehaviour m)
+                {
+                    m.awake = m.live = m.started = false;
+                }
                 copy.comps.Add(clone);
             }
             foreach (Transform child in transform.children)

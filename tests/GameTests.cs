@@ -188,6 +188,8 @@ public class GameTests
         Assert.True(Shown("LevelSelection"));
         Assert.False(Find("Level_1").transform.Find("LevelLock").gameObject.activeSelf);
         Assert.True(Find("Level_2").transform.Find("LevelLock").gameObject.activeSelf);
+        GameObject copy = (GameObject)Object.Instantiate(Find("Level_2"));
+        Assert.True(copy.transform.Find("LevelLock").gameObject.activeSelf);
         Do("press Level_1", "wait 1");
         Win();
         Do("press Menu", "press Levels");
@@ -342,8 +344,8 @@ public class GameTests
     public void EveryThirdFinishAsksForARatingAndLevelFourShowsTheInterstitial()
     {
         Do("press Play", "wait 1");
-        string[] finishes = new string[4];
-        for (int i = 0; i < 4; i++)
+        string[] finishes = new string[5];
+        for (int i = 0; i < 5; i++)
         {
             finishes[i] = Win();
             Do("press Next");
@@ -352,5 +354,8 @@ public class GameTests
         Assert.Contains("Open URL: https://example.com/rate", finishes[2]);
         Assert.Contains("Interstitial: 0", finishes[3]);
         Assert.DoesNotContain("Ad: video", finishes[3]);
+        // Next after the last level plays that level again.
+        Assert.Equal(4, GM.CurrentLevel);
+        Assert.Equal(3, GM.VendingRows.Count(r => r.Arrow.activeSelf));
     }
 }
