@@ -855,35 +855,32 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public string CentsToString(int num)
     {
-        string numStr = string.Empty;
-        int value = num;
-        int sent = 0;
-        while (value >= 100)
+        int cents = num;
+        int dollars = 0;
+        while (cents >= 100)
         {
-            value -= 100;
-            sent++;
+            cents -= 100;
+            dollars++;
         }
-        string sentstr = sent.ToString();
-        string valstr = value.ToString();
-        if (sent < 10)
+        string dollarsStr = dollars.ToString();
+        string centsStr = cents.ToString();
+        if (dollars < 10)
         {
-            sentstr = "0" + sent.ToString();
+            dollarsStr = "0" + dollars.ToString();
         }
-        if (sent <= 0)
+        if (dollars <= 0)
         {
-            sentstr = "00";
+            dollarsStr = "00";
         }
-        if (value < 10)
+        if (cents < 10)
         {
-            valstr = "0" + value.ToString();
+            centsStr = "0" + cents.ToString();
         }
-        if (value <= 0)
+        if (cents <= 0)
         {
-            valstr = "00";
+            centsStr = "00";
         }
 
-        numStr = "$:" + sentstr + "," + valstr;
-        
-        return numStr;
+        return "$:" + dollarsStr + "," + centsStr;
     }
 }
