@@ -371,8 +371,7 @@ public class GameManager : MonoBehaviour
             return;
         }
         int ItemCount = Levels[CurrentLevel];
-        List<VendingRow> ListOfRows = new List<VendingRow>();
-        ListOfRows = VendingRows.ToList();
+        List<VendingRow> ListOfRows = VendingRows.ToList();
         List<VendingRow> ShowRows = new List<VendingRow>();
         // Taking the chosen row out of ListOfRows prevents picking the same row twice, so
         // Levels[CurrentLevel] must not be larger than VendingRows.Length.
@@ -479,7 +478,6 @@ public class GameManager : MonoBehaviour
             return;
         }
         ActiveCans++;
-        bool SpawnedNow = false;
         GameObject[] Can = GetCanPool(ID);
         for (int i = 0; i < Can.Length; i++)
         {
@@ -499,17 +497,17 @@ public class GameManager : MonoBehaviour
 
     bool CheckPoolHasInactiveItem(int ID)
     {
-        bool PoolhasActiveItem = false;
+        bool PoolHasInactiveItem = false;
         GameObject[] Can = GetCanPool(ID);
         for(int i = 0; i < Can.Length; i ++)
         {
             if(!Can[i].activeSelf)
             {
-                PoolhasActiveItem = true;
+                PoolHasInactiveItem = true;
                 break;
             }
         }
-        return PoolhasActiveItem;
+        return PoolHasInactiveItem;
     }
 
     public void BackToMainMenu()
