@@ -44,7 +44,7 @@ public class GameManager : MonoBehaviour
     public MeshRenderer VendingMachineRenderer;
     public TextMesh MoneyInVendingMachineTxt;
     public Text NextContinueLevelButton;
-    public int tutorialint;
+    public int TutorialStep;
 
     [Header("Level Settings")]
     public int CurrentLevel;
@@ -300,36 +300,36 @@ public class GameManager : MonoBehaviour
 
     public void NextTutorial()
     {
-        // Each tutorial step needs both its panel showing and tutorialint matching; the first step
+        // Each tutorial step needs both its panel showing and TutorialStep matching; the first step
         // also waits until enough money for the level item is in the machine.
-        if (UI_Tut_1.activeSelf == true && tutorialint == 0)
+        if (UI_Tut_1.activeSelf == true && TutorialStep == 0)
         {
             if(MoneyInVendingMachine >= TutorialObjectprice)
             {
                 UI_Tut_1.SetActive(false);
                 UI_Tut_2.SetActive(true);
-                tutorialint++;
+                TutorialStep++;
             }
         }
-        else if (UI_Tut_2.activeSelf == true && tutorialint == 1)
+        else if (UI_Tut_2.activeSelf == true && TutorialStep == 1)
         {
             UI_Tut_2.SetActive(false);
             UI_Tut_3.SetActive(true);
-            tutorialint++;
+            TutorialStep++;
         }
-        else if (UI_Tut_3.activeSelf == true && tutorialint == 2)
+        else if (UI_Tut_3.activeSelf == true && TutorialStep == 2)
         {
             UI_Tut_3.SetActive(false);
             UI_Tut_4.SetActive(true);
-            tutorialint++;
+            TutorialStep++;
         }
-        else if (UI_Tut_4.activeSelf == true && tutorialint == 3)
+        else if (UI_Tut_4.activeSelf == true && TutorialStep == 3)
         {
             UI_Tut_4.SetActive(false);
             UI_Tut_5.SetActive(true);
-            tutorialint++;
+            TutorialStep++;
         }
-        else if (UI_Tut_5.activeSelf == true && tutorialint == 4)
+        else if (UI_Tut_5.activeSelf == true && TutorialStep == 4)
         {
             UI_Tut_5.SetActive(false);
             UI_Tutorial.SetActive(false);
@@ -634,7 +634,7 @@ public class GameManager : MonoBehaviour
         {
             UI_Tutorial.SetActive(true);
             TutorialTimer = 1;
-            tutorialint = 0;
+            TutorialStep = 0;
 
             UI_Tut_1.SetActive(true);
             UI_Tut_2.SetActive(false);

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class VendingItem : MonoBehaviour
 {
-    public int PIVM;
+    public int PlaceInRow;
     public VendingRow VR;
     public bool Bought;
     public bool GoToItemReview;

@@ -25,14 +25,14 @@ public class VendingRow
     int SpawnItemIndex;
 
     /// <summary>
-    /// Renumbers every item by its place in the row, so PIVM 0 is always the next item sold; call
-    /// this after any add or remove.
+    /// Renumbers every item by its place in the row, so PlaceInRow 0 is always the next item sold;
+    /// call this after any add or remove.
     /// </summary>
     public void SetVariables()
     {
         for (int j = 0; j < ItemsInRow.Count; j++)
         {
-            ItemsInRow[j].PIVM = j;
+            ItemsInRow[j].PlaceInRow = j;
             ItemsInRow[j].VR = this;
         }
 
